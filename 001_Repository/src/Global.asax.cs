@@ -62,11 +62,11 @@ namespace Repository {
 				{
 					/// calculate url for Exposed WebServices and path to config files
 					///
-					string service = Request.ServerVariables["PATH_INFO"];
+					string service = Request.ServerVariables["SCRIPT_NAME"];
 					string host =  Request.ServerVariables["HTTP_HOST"];
 					string port = Request.ServerVariables["SERVER_PORT"];
 					
-					path = Request.ServerVariables["PATH_TRANSLATED"];
+					path = Request.ServerVariables["PATH_TRANSLATED"].Replace('/', '\\');
 					
 					int offset = service.LastIndexOf("/");
 					service = service.Substring(0, offset);

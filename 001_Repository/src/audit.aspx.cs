@@ -47,7 +47,7 @@ namespace Repository {
 			if (! User.Identity.IsAuthenticated || ! Global.archRep.isAdministrator(User.Identity.Name))
 				return;
 			if (File.Exists(Global.path+"\\log.rep"))
-				Response.WriteFile(Global.path+"\\log.rep");
+				Response.WriteFile(Global.path+"\\log.rep", true);
 		}
 
 		

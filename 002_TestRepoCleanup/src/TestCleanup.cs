@@ -62,6 +62,14 @@ namespace TestRepoCleanup {
 			base.Dispose( disposing );
 		}
 
+		private void onStart(object sender, System.EventArgs e){
+			cleaner = new CleanupThread(tbCleanupPath.Text, cbLog.Checked);
+			cleanerThread = new Thread(new ThreadStart(cleaner.ThreadRun));
+			cleanerThread.Start();
+			butStart.Enabled=false;
+			butStop.Enabled=true;
+		}
+
 		private void onStop(object sender, System.EventArgs e){
 			try{
 				// Setting toStop and calling Pulse under the same lock as ThreadRun means the

@@ -13,6 +13,10 @@ namespace RepositoryMG {
     /// </summary>
     public class MultiGrid : DataGrid
     {
+        public MultiGrid()
+        {
+            this.Init += new EventHandler(this.OnInit);
+        }
         public ArrayList SelectedItems
         {
             get

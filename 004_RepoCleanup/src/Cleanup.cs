@@ -1,6 +1,7 @@
 using System.ServiceProcess;
 using System.Web;
 using System.Threading;
+using Microsoft.Win32;
 
 namespace RepoCleanup
 {
@@ -57,12 +58,31 @@ protected override void Dispose( bool disposing )
 }
  
 /// <summary>
+/// Start this service: read its parameters and start the worker.
+/// </summary>
+protected override void OnStart(string[] args)
+{
+	string path = null;
+	bool debug = false;
+	RegistryKey hklm = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\Cleanup\\Parameters");
+	if(hklm != null) {
+		path = (string)hklm.GetValue("ConfigFile");
+		// The unboxing cast needs LogDebug stored as a DWORD.
+		debug = (int)hklm.GetValue("LogDebug") == 1;
+		hklm.Close();
+	}
+	cleaner = new CleanupThread(path, debug);
+	cleanerThread = new Thread(new ThreadStart(cleaner.ThreadRun));
+	cleanerThread.Start();
+}
+ 
+/// <summary>
 /// Stop this service.
 /// </summary>
 protected override void OnStop()
 {
-	// OnStop can run before the worker is created, since nothing shown assigns cleaner, so there
-	// is nothing to signal and Join must not be reached.
+	// OnStop can run when OnStart failed before the worker was created; then there is nothing to
+	// signal and Join must not be reached.
 	if(cleaner == null)
 		return;
 
