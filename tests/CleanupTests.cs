@@ -44,14 +44,16 @@ namespace Tests
 			return Path.Combine(dir, "registry");
 		}
 
-		/// the event log's entries, waiting until there are at least count of them
+		/// the event log's entries in their order, waiting until there are at least count of them
 		private string[] Entries(int count)
 		{
 			string log = Path.Combine(dir, "eventlog", "Application");
 			for (int i = 0; i < 120; i++) {
 				string[] files = Directory.Exists(log) ? Directory.GetFiles(log, "*.log") : new string[0];
-				if (files.Length >= count)
-					return files.OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))).Select(File.ReadAllText).ToArray();
+				string[] entries = files.OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))).Select(File.ReadAllText).ToArray();
+				// an entry is whole once its last string's NUL is written
+				if (entries.Length >= count && entries.All(e => e.EndsWith("\0")))
+					return entries;
 				Thread.Sleep(250);
 			}
 			throw new TimeoutException("fewer than " + count + " event log entries");
