@@ -7,7 +7,11 @@ PORT=${PORT:-8080}
 RUN=$ROOT/host/run
 mkdir -p "$RUN" "$ROOT/001_Repository/download"
 for p in nginx fastcgi; do
-	[ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null && rm -f "$RUN/$p.pid"
+	[ -f "$RUN/$p.pid" ] || continue
+	pid=$(cat "$RUN/$p.pid")
+	# wait until it is gone, or the new server finds its port still taken
+	kill "$pid" 2>/dev/null && while kill -0 "$pid" 2>/dev/null; do sleep 0.2; done
+	rm -f "$RUN/$p.pid"
 done
 [ "$1" = stop ] && exit 0
 sed -e "s|@ROOT@|$ROOT|g" -e "s|@RUN@|$RUN|g" -e "s|@USER@|$(id -un)|g" \

@@ -14,9 +14,11 @@ namespace Tests
 	public class CleanupTests : IDisposable
 	{
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "cleanup-test-" + Guid.NewGuid().ToString("N"));
+		private readonly Host host;
 
 		public CleanupTests(Host host)
 		{
+			this.host = host;
 			Directory.CreateDirectory(dir);
 		}
 
@@ -25,12 +27,16 @@ namespace Tests
 			Directory.Delete(dir, true);
 		}
 
-		/// cleanup.xml naming the site's Retry.asmx with the administrator's credentials, then with a wrong password
+		/// cleanup.xml naming a repository whose discovery leads to a web page, then the site's Retry.asmx with the
+		/// administrator's credentials and with a wrong password
 		private string Config()
 		{
-			string entry = "<repository><url>" + Host.Url + "Retry.asmx</url><user>admin</user><password>{0}</password></repository>";
+			File.WriteAllText(host.Download("retry.disco"), "<discovery xmlns=\"http://schemas.xmlsoap.org/disco/\"><soap address=\"" + Host.Url
+				+ "login.aspx\" xmlns:q=\"Repository\" binding=\"q:RetrySoap\" xmlns=\"http://schemas.xmlsoap.org/disco/soap/\" /></discovery>");
+			string entry = "<repository><url>{0}</url><user>admin</user><password>{1}</password></repository>";
 			string path = Path.Combine(dir, "cleanup.xml");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<cleanup>" + string.Format(entry, "admin") + string.Format(entry, "wrong") + "</cleanup>");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<cleanup>" + string.Format(entry, "http://127.0.0.1:" + Host.Port + "/download/retry.disco", "admin")
+				+ string.Format(entry, Host.Url + "Retry.asmx", "admin") + string.Format(entry, Host.Url + "Retry.asmx", "wrong") + "</cleanup>");
 			return path;
 		}
 
@@ -80,11 +86,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Service_calls_each_repository_at_start_and_logs_the_refused_one()
+		public void Service_calls_each_repository_at_start_and_logs_the_failed_ones()
 		{
-			string[] entries = Service(Config(), 0, 1);
-			Assert.Contains("Retry.Cleanup failed: invalid credentials", entries[0]);
-			Assert.Contains("EntryType: 1", entries[0]);
+			string[] entries = Service(Config(), 0, 2);
+			Assert.Contains("/download/retry.disco Cleanup failed InvalidOperationException ", entries[0]);
+			Assert.Contains("Retry.Cleanup failed: invalid credentials", entries[1]);
+			Assert.Contains("EntryType: 1", entries[1]);
 		}
 
 		[Fact]
@@ -143,7 +150,7 @@ namespace Tests
 					Button start = Field<Button>(form, "butStart");
 					start.PerformClick();
 					Assert.False(start.Enabled);
-					Assert.Contains("Retry.Cleanup failed: invalid credentials", Entries(1)[0]);
+					Assert.Contains("Retry.Cleanup failed: invalid credentials", Entries(2)[1]);
 					Field<Button>(form, "butStop").PerformClick();
 					Assert.True(start.Enabled);
 					Assert.False(Field<Thread>(form, "cleanerThread").IsAlive);

@@ -129,8 +129,8 @@ namespace Tests
 			Browser b = Browser.SignedIn();
 			b.Get(Host.Url + "aselect.aspx");
 			Assert.Equal("Subscriber not set", b.Status);
-			b.Get(Host.Url + "aselect.aspx?subscriber=" + Host.Target + "unknown/Deploy.asmx");
-			Assert.Equal(Host.Target + "unknown/Deploy.asmx is not an archive subscriber", b.Status);
+			b.Get(Host.Url + "aselect.aspx?subscriber=" + Uri.EscapeDataString(Host.Target + "unknown/Deploy.asmx?a&b"));
+			Assert.Equal(Host.Target + "unknown/Deploy.asmx?a&amp;b is not an archive subscriber", b.Status);
 		}
 
 		[Fact]

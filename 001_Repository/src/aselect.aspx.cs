@@ -26,13 +26,13 @@ namespace Repository {
 		{
 			if (! IsPostBack)
 			{
-				Subscriber.Text = Request.QueryString["subscriber"];
+				Subscriber.Text = Server.HtmlEncode(Request.QueryString["subscriber"]);
 				if (Subscriber.Text.Length == 0)
 					LabStatus.Text = "Subscriber not set";
-				else if (! Global.subRep.asubscribers.Contains(Subscriber.Text))
+				else if (! Global.subRep.asubscribers.Contains(Server.HtmlDecode(Subscriber.Text)))
 					LabStatus.Text = Subscriber.Text+" is not an archive subscriber";
 				else
-					bind(Subscriber.Text);	
+					bind(Server.HtmlDecode(Subscriber.Text));	
 			}
 		}
 
@@ -70,7 +70,7 @@ namespace Repository {
 
 		public void Form1_refresh(object sender, System.EventArgs e)
 		{
-			Subscriber subscriber = (Subscriber)Global.subRep.asubscribers[Subscriber.Text];
+			Subscriber subscriber = (Subscriber)Global.subRep.asubscribers[Server.HtmlDecode(Subscriber.Text)];
 			ArrayList l = archiveDB.SelectedItems;
 			string[] s = Snapshot.Text.Split('|');
 			IEnumerator i = l.GetEnumerator();
@@ -85,20 +85,20 @@ namespace Repository {
 				{
 					if (! subscriber.archs.Contains(name))
 					{
-						Global.subRep.add(User.Identity.Name, REMOTE_HOST, Subscriber.Text, name);						
-						Log.write(User.Identity.Name, REMOTE_HOST, "add archive("+Subscriber.Text+", "+name+")");
+						Global.subRep.add(User.Identity.Name, REMOTE_HOST, Server.HtmlDecode(Subscriber.Text), name);						
+						Log.write(User.Identity.Name, REMOTE_HOST, "add archive("+Server.HtmlDecode(Subscriber.Text)+", "+name+")");
 					}
 				}
 				else
 				{
 					if (subscriber.archs.Contains(name))
 					{ 
-						Global.subRep.delete(User.Identity.Name, REMOTE_HOST, Subscriber.Text, name);
-						Log.write(User.Identity.Name, REMOTE_HOST, "delete archive("+Subscriber.Text+", "+name+")");
+						Global.subRep.delete(User.Identity.Name, REMOTE_HOST, Server.HtmlDecode(Subscriber.Text), name);
+						Log.write(User.Identity.Name, REMOTE_HOST, "delete archive("+Server.HtmlDecode(Subscriber.Text)+", "+name+")");
 					}
 				}
 			}
-			bind(Subscriber.Text);
+			bind(Server.HtmlDecode(Subscriber.Text));
 		}
 
 		private void Page_Init(object sender, System.EventArgs e)

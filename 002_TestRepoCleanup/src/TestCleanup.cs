@@ -234,6 +234,8 @@ namespace TestRepoCleanup {
 									result = entry.url +" Cleanup failed HttpException "+hE.Message;
 								}catch(SoapException sE){
 									result = entry.url +" Cleanup failed SoapException "+sE.Message;
+								}catch(Exception oE){
+									result = entry.url +" Cleanup failed "+oE.GetType().Name+" "+oE.Message;
 								}
 							}
 							// Any reply that does not end with "performed", including every caught

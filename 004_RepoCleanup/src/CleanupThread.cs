@@ -112,10 +112,11 @@ namespace RepoCleanup
 							result = e.url+" Cleanup failed HttpException "+e3.Message;
 						} catch (SoapException e4) {
 							result = e.url+" Cleanup failed SoapException "+e4.Message;
+						} catch (Exception e5) {
+							result = e.url+" Cleanup failed "+e5.GetType().Name+" "+e5.Message;
 						}
 					}
-					// Any reply not ending in "performed" counts as a failure. Exceptions of other
-					// types are not caught here and end the thread.
+					// Any reply not ending in "performed" counts as a failure.
 					if(!result.EndsWith("performed"))
 						error(result);
 				}
