@@ -26,13 +26,14 @@ namespace Repository {
 		{
 			if (! IsPostBack)
 			{
-				Subscriber.Text = Server.HtmlEncode(Request.QueryString["subscriber"]);
+				string url = Request.QueryString["subscriber"];
+				Subscriber.Text = Server.HtmlEncode(url);
 				if (Subscriber.Text.Length == 0)
 					LabStatus.Text = "Subscriber not set";
-				else if (! Global.subRep.asubscribers.Contains(Server.HtmlDecode(Subscriber.Text)))
+				else if (! Global.subRep.asubscribers.Contains(url))
 					LabStatus.Text = Subscriber.Text+" is not an archive subscriber";
 				else
-					bind(Server.HtmlDecode(Subscriber.Text));	
+					bind(url);	
 			}
 		}
 
@@ -70,7 +71,8 @@ namespace Repository {
 
 		public void Form1_refresh(object sender, System.EventArgs e)
 		{
-			Subscriber subscriber = (Subscriber)Global.subRep.asubscribers[Server.HtmlDecode(Subscriber.Text)];
+			string url = Server.HtmlDecode(Subscriber.Text);
+			Subscriber subscriber = (Subscriber)Global.subRep.asubscribers[url];
 			ArrayList l = archiveDB.SelectedItems;
 			string[] s = Snapshot.Text.Split('|');
 			IEnumerator i = l.GetEnumerator();
@@ -85,20 +87,20 @@ namespace Repository {
 				{
 					if (! subscriber.archs.Contains(name))
 					{
-						Global.subRep.add(User.Identity.Name, REMOTE_HOST, Server.HtmlDecode(Subscriber.Text), name);						
-						Log.write(User.Identity.Name, REMOTE_HOST, "add archive("+Server.HtmlDecode(Subscriber.Text)+", "+name+")");
+						Global.subRep.add(User.Identity.Name, REMOTE_HOST, url, name);						
+						Log.write(User.Identity.Name, REMOTE_HOST, "add archive("+url+", "+name+")");
 					}
 				}
 				else
 				{
 					if (subscriber.archs.Contains(name))
 					{ 
-						Global.subRep.delete(User.Identity.Name, REMOTE_HOST, Server.HtmlDecode(Subscriber.Text), name);
-						Log.write(User.Identity.Name, REMOTE_HOST, "delete archive("+Server.HtmlDecode(Subscriber.Text)+", "+name+")");
+						Global.subRep.delete(User.Identity.Name, REMOTE_HOST, url, name);
+						Log.write(User.Identity.Name, REMOTE_HOST, "delete archive("+url+", "+name+")");
 					}
 				}
 			}
-			bind(Server.HtmlDecode(Subscriber.Text));
+			bind(url);
 		}
 
 		private void Page_Init(object sender, System.EventArgs e)
