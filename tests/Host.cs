@@ -26,7 +26,7 @@ namespace Tests
 			while (!File.Exists(Path.Combine(repo, "host", "start.sh")))
 				repo = Path.GetDirectoryName(repo.TrimEnd('/'));
 			Copy(Path.Combine(repo, "host"), Path.Combine(Dir, "host"));
-			Copy(Path.Combine(repo, "001_Repository", "src"), Site(""));
+			Copy(Path.Combine(repo, "Repository", "src"), Site(""));
 			Directory.CreateDirectory(TargetDir(""));
 			File.Copy(Path.Combine(repo, "stubs", "target", "Deploy.asmx"), TargetDir("Deploy.asmx"));
 			Directory.CreateDirectory(Download(""));
@@ -40,8 +40,8 @@ namespace Tests
 			Start();
 		}
 
-		public string Site(string file) { return Path.Combine(Dir, "001_Repository", "src", file); }
-		public string Download(string file) { return Path.Combine(Dir, "001_Repository", "download", file); }
+		public string Site(string file) { return Path.Combine(Dir, "Repository", "src", file); }
+		public string Download(string file) { return Path.Combine(Dir, "Repository", "download", file); }
 		public string TargetDir(string file) { return Path.Combine(Dir, "stubs", "target", file); }
 
 		public void Start()

@@ -1,6 +1,6 @@
 <%@ WebService Language="C#" Class="Deploy" %>
 // Stand-in for the deployment target, the other program that receives archives and can't be had here:
-// its Deploy SOAP service, as 001_Repository/src/Deploy.asmx.cs calls it. add downloads the archive
+// its Deploy SOAP service, as Repository/src/Deploy.asmx.cs calls it. add downloads the archive
 // into installed/ beside this file, delete removes it from there.
 using System;
 using System.IO;
