@@ -27,10 +27,9 @@ namespace RepositoryMG {
                 int index = 0;
                 foreach (DataGridItem dgi in this.Items)
                 {
-                    TableRow tr = (TableRow)dgi;
                     // Relies on the select column staying at index zero with the checkbox as its
                     // only control, else the cast fails.
-                    CheckBox myCheckBox = (CheckBox)tr.Cells[0].Controls[0];
+                    CheckBox myCheckBox = (CheckBox)dgi.Cells[0].Controls[0];
                     selItems.Add(new SelectedEntry(index++, myCheckBox.Checked));
                 }
                 return(selItems);
