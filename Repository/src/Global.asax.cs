@@ -91,19 +91,19 @@ namespace Repository {
 					service = service.Substring(0, offset+1) + "download/";
 
 					// calculate service url
-					string af;
-					if (port.Equals("80")) af = host+service;
-					else af = host + ":" + port + service;
+					string downloadURL;
+					if (port.Equals("80")) downloadURL = host+service;
+					else downloadURL = host + ":" + port + service;
 
 					/// and load archives.xml
 					///
 					restore();
 
 					sep = path.LastIndexOf("\\");
-					string df = path.Substring(0, sep+1) + "download\\";
+					string downloadPath = path.Substring(0, sep+1) + "download\\";
 
-                    subRep.init(af, archRep);
-                    archRep.init(af, subRep, df);
+                    subRep.init(downloadURL, archRep);
+                    archRep.init(downloadURL, subRep, downloadPath);
 
 					isInitialized = true; // Got to be done really last ...
 				}

@@ -12,7 +12,7 @@ namespace Repository {
 		public Hashtable docs = new Hashtable();
 		public string downloadPath;
 		private ArrayList administrators = new ArrayList();
-		private string af;
+		private string downloadURL;
 		private RepoSubs subRep;
 
 		public RepoArchs() {
@@ -33,10 +33,10 @@ namespace Repository {
 			}
 		}
 
-		public void init(string af, RepoSubs subRep, string df) {
-			this.af = af;
+		public void init(string downloadURL, RepoSubs subRep, string downloadPath) {
+			this.downloadURL = downloadURL;
 			this.subRep = subRep;
-			downloadPath = df;
+			this.downloadPath = downloadPath;
 		}
 
 		public bool isAdministrator(string user) {

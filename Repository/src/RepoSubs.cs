@@ -11,7 +11,7 @@ namespace Repository {
 		/// archive subscriber URL -> Subscriber
 		public Hashtable asubscribers = new Hashtable();
 		/// download base, without scheme
-		private string af;
+		private string downloadURL;
 		private RepoArchs archRep;
 
 		public RepoSubs() {
@@ -39,8 +39,8 @@ namespace Repository {
 			}
 		}
 
-		public void init(string af, RepoArchs archRep) {
-			this.af = af;
+		public void init(string downloadURL, RepoArchs archRep) {
+			this.downloadURL = downloadURL;
 			this.archRep = archRep;
 		}
 
@@ -138,14 +138,14 @@ namespace Repository {
 		}
 
 		private void deployTo(string user, string host, string url, Subscriber s, string archive) {
-			string r = deploy(user, host, url, archive, (string)archRep.archives[archive], (string)archRep.docs[archive], "http://"+af+archive);
+			string r = deploy(user, host, url, archive, (string)archRep.archives[archive], (string)archRep.docs[archive], "http://"+downloadURL+archive);
 			if (r != null)
 				s.archs[archive] = r;
 		}
 
 		/// true when the archive left the subscriber, else it stays pending undeploy
 		private bool undeployFrom(string user, string host, string url, Subscriber s, string archive) {
-			if (undeploy(user, host, url, archive, (string)archRep.archives[archive], "http://"+af+archive)) {
+			if (undeploy(user, host, url, archive, (string)archRep.archives[archive], "http://"+downloadURL+archive)) {
 				s.archs.Remove(archive);
 				return true;
 			}
