@@ -8,17 +8,17 @@ namespace Repository {
 
 	/// static class to handle deployments
 	public class Deployer {
-		protected static string deploy(string user, string host, string pu, string a, string o, string dou, string du)
+		protected static string deploy(string user, string host, string url, string archive, string owner, string docURL, string downloadURL)
 		{
-			if (! File.Exists(Global.archRep.downloadPath + a))
-				return a+" doesn't exist";
-			DateTime dt = File.GetLastWriteTime(Global.archRep.downloadPath + a);
-			FileStream fs = File.Open(Global.archRep.downloadPath + a, FileMode.Open, FileAccess.Read);
+			if (! File.Exists(Global.archRep.downloadPath + archive))
+				return archive+" doesn't exist";
+			DateTime dt = File.GetLastWriteTime(Global.archRep.downloadPath + archive);
+			FileStream fs = File.Open(Global.archRep.downloadPath + archive, FileMode.Open, FileAccess.Read);
 			int size = (int)fs.Length;
 			fs.Close();
-			string appendHttp = pu;
-			if (pu.IndexOf("://") == -1)
-				appendHttp = "http://"+pu;
+			string appendHttp = url;
+			if (url.IndexOf("://") == -1)
+				appendHttp = "http://"+url;
 			Deploy deployProx = new Deploy(appendHttp);
 			try
 			{
@@ -26,38 +26,38 @@ namespace Repository {
 			}
 			catch(Exception) // WebException, HttpException
 			{
-				Log.write(user, host, "deploy("+pu+", "+a+", "+o+") returned pending deploy");
-				return a+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
+				Log.write(user, host, "deploy("+url+", "+archive+", "+owner+") returned pending deploy");
+				return archive+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
 			}
 			try
 			{
-				string r = deployProx.add(a, du, o, size, dt, dou, user);
-				Log.write(user, host, "deploy("+pu+", "+a+", "+o+") returned "+r);
-				if (r.Equals(a+" installed")) return r;
+				string r = deployProx.add(archive, downloadURL, owner, size, dt, docURL, user);
+				Log.write(user, host, "deploy("+url+", "+archive+", "+owner+") returned "+r);
+				if (r.Equals(archive+" installed")) return r;
 				return null;
 			}
 			catch (WebException) // WebException, HttpException, SoapException
 			{
-				Log.write(user, host, "deploy("+pu+", "+a+", "+o+") returned pending deploy");
-				return a+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
+				Log.write(user, host, "deploy("+url+", "+archive+", "+owner+") returned pending deploy");
+				return archive+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
 			}
 			catch (System.Web.HttpException) // WebException, HttpException, SoapException
 			{
-				Log.write(user, host, "deploy("+pu+", "+a+", "+o+") returned pending deploy");
-				return a+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
+				Log.write(user, host, "deploy("+url+", "+archive+", "+owner+") returned pending deploy");
+				return archive+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
 			}
 			catch(SoapException) // WebException, HttpException, SoapException
 			{
-				Log.write(user, host, "deploy("+pu+", "+a+", "+o+") returned pending deploy");
-				return a+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
+				Log.write(user, host, "deploy("+url+", "+archive+", "+owner+") returned pending deploy");
+				return archive+" pending deploy"; // sporadic failure, or pb is down (or index.html deleted...)
 			}
 		}
 		
-		protected static bool undeploy(string user, string host, string pu, string a, string o, string du)
+		protected static bool undeploy(string user, string host, string url, string archive, string owner, string downloadURL)
 		{
-			string appendHttp = pu;
-			if (pu.IndexOf("://") == -1)
-				appendHttp = "http://"+pu;
+			string appendHttp = url;
+			if (url.IndexOf("://") == -1)
+				appendHttp = "http://"+url;
 			Deploy deployProx = new Deploy(appendHttp);
 			try
 			{
@@ -65,31 +65,31 @@ namespace Repository {
 			}
 			catch(Exception) // WebException, HttpException
 			{
-				Log.write(user, host, "undeploy("+pu+", "+a+", "+o+") returned pending undeploy");
+				Log.write(user, host, "undeploy("+url+", "+archive+", "+owner+") returned pending undeploy");
 				return false; // sporadic failure, or pb is down (or index.html deleted...)
 			}
 			string r = "";
 			try
 			{
-				r = deployProx.delete(a, du, o, user);
+				r = deployProx.delete(archive, downloadURL, owner, user);
 			}
 			catch(WebException) // WebException, HttpException, SoapException
 			{
-				Log.write(user, host, "undeploy("+pu+", "+a+", "+o+") returned pending undeploy");
+				Log.write(user, host, "undeploy("+url+", "+archive+", "+owner+") returned pending undeploy");
 				return false; // sporadic failure, or pb is down (or index.html deleted...)
 			}
 			catch(System.Web.HttpException) // WebException, HttpException, SoapException
 			{
-				Log.write(user, host, "undeploy("+pu+", "+a+", "+o+") returned pending undeploy");
+				Log.write(user, host, "undeploy("+url+", "+archive+", "+owner+") returned pending undeploy");
 				return false; // sporadic failure, or pb is down (or index.html deleted...)
 			}
 			catch(SoapException) // WebException, HttpException, SoapException
 			{
-				Log.write(user, host, "undeploy("+pu+", "+a+", "+o+") returned pending undeploy");
+				Log.write(user, host, "undeploy("+url+", "+archive+", "+owner+") returned pending undeploy");
 				return false; // sporadic failure, or pb is down (or index.html deleted...)
 			}
-			Log.write(user, host, "undeploy("+pu+", "+a+", "+o+") returned "+r);
-			if (r.Equals(a+" uninstalled"))
+			Log.write(user, host, "undeploy("+url+", "+archive+", "+owner+") returned "+r);
+			if (r.Equals(archive+" uninstalled"))
 				return true;
 			else
 				return false;
